@@ -10,6 +10,7 @@ using System.IO;
 using System.Text;
 using Eltemex.Web;
 using Eltemex.Data;
+using DataList = Eltemex.Data.DataList;
 using Hubble.drariTro.Eltemex.QueryCloudCode;
 using Eaglet.Workroom.drariTro.Eltemex.AspDotNetPager;
 
