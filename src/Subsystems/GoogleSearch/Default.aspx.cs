@@ -41,84 +41,84 @@ namespace drariTro.GoogleSearch
             base.Render(writer);
         }
 
-        string GetParentDocumentHerf(QueryCloud news)
+        string GetParentDocumentHref(QueryCloud result)
         {
             StringBuilder html = new StringBuilder();
-            html.AppendFormat(@"<div class=""table_div""><ul><li class=""div1""><input name='Files' type='checkbox'value=""{0}""></li>", news.RelateID);
+            html.AppendFormat(@"<div class=""table_div""><ul><li class=""div1""><input name='Files' type='checkbox'value=""{0}""></li>", result.RelateID);
             html.AppendFormat(@"<li class=""div2""><img src=""images/document.gif"" width=""20"" height=""20"" /></li>");
 
-            news.Url = "/DocSystem/LinkUrl/DocumentForm.aspx?NodeTypeId={0}&RelateID={1}&DocTypeId={2}&NodeTypeType={3}";
-            html.AppendFormat(@"<li class=""div3""><font size=4><a href=""{0}"" target=""_blank"">", string.Format(news.Url, news.NodeTypeID, news.RelateID, news.DocTypeId, news.NodeTypeType));
-            html.AppendFormat("{0}</a></font><br>", news.Style);
-            html.AppendFormat("<font size=-1 color=#008000>{0}</font>", news.RelateCode);
+            result.Url = "/DocSystem/LinkUrl/DocumentForm.aspx?NodeTypeId={0}&RelateID={1}&DocTypeId={2}&NodeTypeType={3}";
+            html.AppendFormat(@"<li class=""div3""><font size=4><a href=""{0}"" target=""_blank"">", string.Format(result.Url, result.NodeTypeID, result.RelateID, result.DocTypeId, result.NodeTypeType));
+            html.AppendFormat("{0}</a></font><br>", result.Style);
+            html.AppendFormat("<font size=-1 color=#008000>{0}</font>", result.RelateCode);
 
             html.AppendFormat("<br><a href=\"{0}\" target=\"_blank\">",
-                string.Format(@"/DocSystem/LinkUrl/CatalogRelate.aspx?DocTypeId={0}&NodeTypeId={1}&RelateID={2}&NodeTypeType={3}&ParentID={4}", news.DocTypeId, news.NodeTypeID, news.RelateID, news.NodeTypeType, news.ParentID));
+                string.Format(@"/DocSystem/LinkUrl/CatalogRelate.aspx?DocTypeId={0}&NodeTypeId={1}&RelateID={2}&NodeTypeType={3}&ParentID={4}", result.DocTypeId, result.NodeTypeID, result.RelateID, result.NodeTypeType, result.ParentID));
             html.AppendFormat("{0}</a>&nbsp--&nbsp", "<font size=-1>类目关系</font>");
 
             html.AppendFormat("<a href=\"{0}\" target=\"_blank\">",
-                            string.Format(@"/DocSystem/LinkUrl/VolumeForm.aspx?DocTypeId={0}&NodeTypeId={1}&RelateID={2}&NodeTypeType={3}&ParentID={4}", news.DocTypeId, news.NodeTypeID, news.RelateID, news.NodeTypeType, news.ParentID));
+                            string.Format(@"/DocSystem/LinkUrl/VolumeForm.aspx?DocTypeId={0}&NodeTypeId={1}&RelateID={2}&NodeTypeType={3}&ParentID={4}", result.DocTypeId, result.NodeTypeID, result.RelateID, result.NodeTypeType, result.ParentID));
             html.AppendFormat("{0}</a>&nbsp--&nbsp", "<font size=-1>所属案卷</font>");
 
             html.AppendFormat("<a href=\"{0}\" target=\"_blank\">",
-                string.Format(@"/DocSystem/LinkUrl/SameVolumeDocuments.aspx?DocTypeId={0}&NodeTypeId={1}&RelateID={2}&NodeTypeType={3}&ParentID={4}", news.DocTypeId, news.NodeTypeID, news.RelateID, news.NodeTypeType, news.ParentID));
+                string.Format(@"/DocSystem/LinkUrl/SameVolumeDocuments.aspx?DocTypeId={0}&NodeTypeId={1}&RelateID={2}&NodeTypeType={3}&ParentID={4}", result.DocTypeId, result.NodeTypeID, result.RelateID, result.NodeTypeType, result.ParentID));
             html.AppendFormat("{0}</a>&nbsp--&nbsp", "<font size=-1>同卷文件</font>");
 
             html.AppendFormat("<a href=\"{0}\" target=\"_blank\">",
-             string.Format(@"/DocSystem/Relation/GetRuler.aspx?DocTypeId={0}&Ids={1}&State={2}", news.DocTypeId, news.RelateID, "view"));
+             string.Format(@"/DocSystem/Relation/GetRuler.aspx?DocTypeId={0}&Ids={1}&State={2}", result.DocTypeId, result.RelateID, "view"));
             html.AppendFormat("{0}</a>&nbsp--&nbsp", "<font size=-1>附件浏览</font>");
 
-            html.AppendFormat("<a href=\"{0}\" target=\"_blank\">", string.Format(@"/DocSystem/Relation/GetRuler.aspx?DocTypeId={0}&Ids={1}&State={2}", news.DocTypeId, news.RelateID, "download"));
+            html.AppendFormat("<a href=\"{0}\" target=\"_blank\">", string.Format(@"/DocSystem/Relation/GetRuler.aspx?DocTypeId={0}&Ids={1}&State={2}", result.DocTypeId, result.RelateID, "download"));
             html.AppendFormat("{0}</a>&nbsp--&nbsp", "<font size=-1>附件下载</font>");
 
-            html.AppendFormat("<a href=\"{0}\" target=\"_blank\">", string.Format(@"/DocSystem/Relation/GetRuler.aspx?DocTypeId={0}&Ids={1}&State={2}", news.DocTypeId, news.RelateID, "borrow"));
+            html.AppendFormat("<a href=\"{0}\" target=\"_blank\">", string.Format(@"/DocSystem/Relation/GetRuler.aspx?DocTypeId={0}&Ids={1}&State={2}", result.DocTypeId, result.RelateID, "borrow"));
             html.AppendFormat("{0}</a></li></ul></div>", "<font size=-1>实物借阅</font>");
             return html.ToString();
         }
 
-        string GetFileHerf(QueryCloud news)
+        string GetFileHref(QueryCloud result)
         {
             StringBuilder html = new StringBuilder();
-            html.AppendFormat(@"<div class=""table_div1""><ul><li class=""div1""><img src=""{0}""  align='absmiddle'  /></li>", string.Format(@"/drariTro.GoogleSearch/images/{0}.png", news.ExtendFileName));
+            html.AppendFormat(@"<div class=""table_div1""><ul><li class=""div1""><img src=""{0}""  align='absmiddle'  /></li>", string.Format(@"/drariTro.GoogleSearch/images/{0}.png", result.ExtendFileName));
             html.AppendFormat(@"<li class=""div3""><font size=-1 color=#0000FF>");
-            html.AppendFormat("{0}</a></font><br>", news.Style);
-            html.AppendFormat("<font size=-1 color=#008000>{0}K &nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;{1}</font><br>", news.Content.Length, news.CreateTime.ToString("yyyy/MM/dd"));
-            news.Url = "/DocSystem/Relation/GetRuler.aspx?DocTypeId={0}&Ids={1}&State={2}";
-            html.AppendFormat("<font size=-1>{0}</font></li><ul></div>", news.Abstract);
+            html.AppendFormat("{0}</a></font><br>", result.Style);
+            html.AppendFormat("<font size=-1 color=#008000>{0}K &nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;{1}</font><br>", result.Content.Length, result.CreateTime.ToString("yyyy/MM/dd"));
+            result.Url = "/DocSystem/Relation/GetRuler.aspx?DocTypeId={0}&Ids={1}&State={2}";
+            html.AppendFormat("<font size=-1>{0}</font></li><ul></div>", result.Abstract);
             return html.ToString();
         }
-        string GetHerf(QueryCloud news)
+        string GetHref(QueryCloud result)
         {
             StringBuilder html = new StringBuilder();
-            html.AppendFormat(@"<div class=""table_div""><ul><li class=""div1""><input name='Files' type='checkbox'value=""{0}"">", news.RelateID);
+            html.AppendFormat(@"<div class=""table_div""><ul><li class=""div1""><input name='Files' type='checkbox'value=""{0}"">", result.RelateID);
             html.AppendFormat(@"<li class=""div2""><img src=""images/document.gif"" width=""20"" height=""20"" /></li>");
-            news.Url = "/DocSystem/LinkUrl/DocumentForm.aspx?NodeTypeId={0}&RelateID={1}&DocTypeId={2}&NodeTypeType={3}";
-            html.AppendFormat(@"<li class=""div3""><font size=4><a href=""{0}"" target=""_blank"">", string.Format(news.Url, news.NodeTypeID, news.RelateID, news.DocTypeId, news.NodeTypeType));
-            html.AppendFormat("{0}</a></font><br>", news.Style);
+            result.Url = "/DocSystem/LinkUrl/DocumentForm.aspx?NodeTypeId={0}&RelateID={1}&DocTypeId={2}&NodeTypeType={3}";
+            html.AppendFormat(@"<li class=""div3""><font size=4><a href=""{0}"" target=""_blank"">", string.Format(result.Url, result.NodeTypeID, result.RelateID, result.DocTypeId, result.NodeTypeType));
+            html.AppendFormat("{0}</a></font><br>", result.Style);
 
-            html.AppendFormat("<font size=-1 color=#008000>{0}</font><br>", news.RelateCode);
+            html.AppendFormat("<font size=-1 color=#008000>{0}</font><br>", result.RelateCode);
 
-            html.AppendFormat("<font size=-1 >{0}</font>", news.Abstract);
+            html.AppendFormat("<font size=-1 >{0}</font>", result.Abstract);
             html.AppendFormat("<br><a href=\"{0}\" target=\"_blank\">",
-                string.Format(@"/DocSystem/LinkUrl/CatalogRelate.aspx?DocTypeId={0}&NodeTypeId={1}&RelateID={2}&NodeTypeType={3}&ParentID={4}", news.DocTypeId, news.NodeTypeID, news.RelateID, news.NodeTypeType, news.ParentID));
+                string.Format(@"/DocSystem/LinkUrl/CatalogRelate.aspx?DocTypeId={0}&NodeTypeId={1}&RelateID={2}&NodeTypeType={3}&ParentID={4}", result.DocTypeId, result.NodeTypeID, result.RelateID, result.NodeTypeType, result.ParentID));
             html.AppendFormat("{0}</a>&nbsp--&nbsp", "<font size=-1>类目关系</font>");
 
             html.AppendFormat("<a href=\"{0}\" target=\"_blank\">",
-                            string.Format(@"/DocSystem/LinkUrl/VolumeForm.aspx?DocTypeId={0}&NodeTypeId={1}&RelateID={2}&NodeTypeType={3}&ParentID={4}", news.DocTypeId, news.NodeTypeID, news.RelateID, news.NodeTypeType, news.ParentID));
+                            string.Format(@"/DocSystem/LinkUrl/VolumeForm.aspx?DocTypeId={0}&NodeTypeId={1}&RelateID={2}&NodeTypeType={3}&ParentID={4}", result.DocTypeId, result.NodeTypeID, result.RelateID, result.NodeTypeType, result.ParentID));
             html.AppendFormat("{0}</a>&nbsp--&nbsp", "<font size=-1>所属案卷</font>");
 
             html.AppendFormat("<a href=\"{0}\" target=\"_blank\">",
-                string.Format(@"/DocSystem/LinkUrl/SameVolumeDocuments.aspx?DocTypeId={0}&NodeTypeId={1}&RelateID={2}&NodeTypeType={3}&ParentID={4}", news.DocTypeId, news.NodeTypeID, news.RelateID, news.NodeTypeType, news.ParentID));
+                string.Format(@"/DocSystem/LinkUrl/SameVolumeDocuments.aspx?DocTypeId={0}&NodeTypeId={1}&RelateID={2}&NodeTypeType={3}&ParentID={4}", result.DocTypeId, result.NodeTypeID, result.RelateID, result.NodeTypeType, result.ParentID));
             html.AppendFormat("{0}</a>&nbsp--&nbsp", "<font size=-1>同卷文件</font>");
 
             html.AppendFormat("<a href=\"{0}\" target=\"_blank\">",
-             string.Format(@"/DocSystem/Relation/GetRuler.aspx?DocTypeId={0}&Ids={1}&State={2}", news.DocTypeId, news.RelateID, "view"));
+             string.Format(@"/DocSystem/Relation/GetRuler.aspx?DocTypeId={0}&Ids={1}&State={2}", result.DocTypeId, result.RelateID, "view"));
             html.AppendFormat("{0}</a>&nbsp--&nbsp", "<font size=-1>附件浏览</font>");
 
-            html.AppendFormat("<a href=\"{0}\" target=\"_blank\">", string.Format(@"/DocSystem/Relation/GetRuler.aspx?DocTypeId={0}&Ids={1}&State={2}", news.DocTypeId, news.RelateID, "download"));
+            html.AppendFormat("<a href=\"{0}\" target=\"_blank\">", string.Format(@"/DocSystem/Relation/GetRuler.aspx?DocTypeId={0}&Ids={1}&State={2}", result.DocTypeId, result.RelateID, "download"));
             html.AppendFormat("{0}</a>&nbsp--&nbsp", "<font size=-1>附件下载</font>");
 
-            html.AppendFormat("<a href=\"{0}\" target=\"_blank\">", string.Format(@"/DocSystem/Relation/GetRuler.aspx?DocTypeId={0}&Ids={1}&State={2}", news.DocTypeId, news.RelateID, "borrow"));
+            html.AppendFormat("<a href=\"{0}\" target=\"_blank\">", string.Format(@"/DocSystem/Relation/GetRuler.aspx?DocTypeId={0}&Ids={1}&State={2}", result.DocTypeId, result.RelateID, "borrow"));
             html.AppendFormat("{0}</a></li></ul></div>", "<font size=-1>实物借阅</font>");
             return html.ToString();
         }
@@ -141,13 +141,13 @@ namespace drariTro.GoogleSearch
             }
         }
 
-        string GetNavigate(QueryCloud news)
+        string GetNavigate(QueryCloud result)
         {
             StringBuilder html = new StringBuilder();
-            html.AppendFormat("<a href=\"{0}\" target=\"_blank\">", news.Url);
-            html.AppendFormat("{0}</a><br>", news.Style);
-            html.AppendFormat("<font size=-1>{0}</font>", news.Abstract);
-            html.AppendFormat("<br><font size=-1 color=#008000>{0}</font>", news.Url);
+            html.AppendFormat("<a href=\"{0}\" target=\"_blank\">", result.Url);
+            html.AppendFormat("{0}</a><br>", result.Style);
+            html.AppendFormat("<font size=-1>{0}</font>", result.Abstract);
+            html.AppendFormat("<br><font size=-1 color=#008000>{0}</font>", result.Url);
             return html.ToString();
         }
 
@@ -192,7 +192,7 @@ namespace drariTro.GoogleSearch
             AspNetPager.PageCountButton.TextFormat = "{0}&nbsp";
             AspNetPager.PageNoButton.TextFormat = "&nbsp[{0}]&nbsp";
             Dictionary<string, string> dic = new Dictionary<string, string>();
-            foreach (QueryCloud news in queryCloud)
+            foreach (QueryCloud result in queryCloud)
             {
                 TableList.Style.Add("TABLE-LAYOUT", "fixed");
                 TableList.Style.Add(@"width", "100%");
@@ -205,27 +205,27 @@ namespace drariTro.GoogleSearch
                 cell.CssClass = "f";
                 if (DropDownListType.Text == "File")
                 {
-                    QueryCloud queryCloudParent = Index.SearchParent(col, text, pageSize, pageIndex, out recordCount, out duration, out sql, news.ParentID);
-                    if (dic.ContainsKey(news.ParentID))
+                    QueryCloud queryCloudParent = Index.SearchParent(col, text, pageSize, pageIndex, out recordCount, out duration, out sql, result.ParentID);
+                    if (dic.ContainsKey(result.ParentID))
                     {
-                        cell.Text = GetFileHerf(news);
+                        cell.Text = GetFileHref(result);
                     }
                     else
                     {
-                        cell.Text = GetParentDocumentHerf(queryCloudParent);
+                        cell.Text = GetParentDocumentHref(queryCloudParent);
                         TableList.Style.Add("TABLE-LAYOUT", "fixed");
                         TableList.Style.Add(@"width", "100%");
                         TableList.Width = 30;
                         secondCell = AddCellStyle(secondCell, "100");
                         secondCell.CssClass = "f";
-                        secondCell.Text = GetFileHerf(news);
+                        secondCell.Text = GetFileHref(result);
                         secondRow.Cells.Add(secondCell);
-                        dic.Add(news.ParentID, news.ParentID);
+                        dic.Add(result.ParentID, result.ParentID);
                     }
                 }
                 else
                 {
-                    cell.Text = GetHerf(news);
+                    cell.Text = GetHref(result);
                 }
                 row.Cells.Add(cell);
                 cell = AddCellStyle(cell, "8");
@@ -240,12 +240,12 @@ namespace drariTro.GoogleSearch
             }
         }
 
-        public static TableCell AddCellStyle(TableCell cell, string prent)
+        public static TableCell AddCellStyle(TableCell cell, string percent)
         {
             cell = new TableCell();
             cell.Style.Add("TABLE-LAYOUT", "fixed");
             cell.Style.Add("WORD-WRAP", "break-word");
-            cell.Style.Add(@"width", string.Format("{0}%", prent));
+            cell.Style.Add(@"width", string.Format("{0}%", percent));
             return cell;
         }
 
@@ -303,16 +303,16 @@ namespace drariTro.GoogleSearch
         private string GetSecurityValueByUserId(string userId)
         {
             string cmdSql = "select * from SecurityClass where userId like'%" + EscapeSql(userId) + "%'";
-            return GetExsitValue(cmdSql);
+            return GetExistValue(cmdSql);
         }
 
         private string GetSecurityValueByPropertyId(string propertyId, string userId)
         {
             string cmdSql = "select * from SecurityClass where userId like'%" + EscapeSql(userId) + "%' or UserRoleId like'%" + EscapeSql(propertyId) + "%' or SysRoleId like'%" + EscapeSql(propertyId) + "%'";
-            return GetExsitValue(cmdSql);
+            return GetExistValue(cmdSql);
         }
 
-        private string GetExsitValue(string cmdSql)
+        private string GetExistValue(string cmdSql)
         {
             string userId = this.UserState.UserId;
             string str = userId + ".";
