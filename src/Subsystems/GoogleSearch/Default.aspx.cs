@@ -157,24 +157,21 @@ namespace drariTro.GoogleSearch
             int recordCount;
             long duration;
             string sql;
-            string currentPath = Page.MapPath("./");
-            Environment.CurrentDirectory = currentPath;
+            Environment.CurrentDirectory = Page.MapPath("./");
             int pageIndex = AspNetPager.CurPage;
             int pageSize = AspNetPager.PageSize;
             string col = "";
-            string[] userIds = null;
+            string[] securityValues = null;
             string userSecurityClass = GetUserSecurityClass(this.UserState.UserId);
             userSecurityClass = userSecurityClass.Substring(0, userSecurityClass.Length - 1);
-            string strSC = userSecurityClass;
-            if (!(strSC.Split('.').Length <= 1))
+            if (userSecurityClass.Split('.').Length > 1)
             {
-                string strUserId = userSecurityClass.Split('.')[1];
-                userIds = strUserId.Split(',');
+                securityValues = userSecurityClass.Split('.')[1].Split(',');
             }
 
             List<QueryCloud> queryCloud = Index.Search(col, DropDownListSearchType.Text,
                 DropDownListType.Text, DropDownListScope.Text, text, pageSize, pageIndex,
-                DropDownListSort.Text, out recordCount, out duration, out sql, userIds);
+                DropDownListSort.Text, out recordCount, out duration, out sql, securityValues);
 
             LabelSql.Text = sql;
             LabelDuration.Text = "用时:" + duration + "ms";

@@ -20,16 +20,16 @@ namespace Hubble.drariTro.Eltemex.QueryCloudCode
         /// <param name="scope">the document type ids to search in, comma separated</param>
         /// <param name="sort">"Title": by title; else the newest first</param>
         /// <param name="pageIndex">the page to read, counted from 1</param>
-        /// <param name="userIds">the security values the user may see; null for all</param>
+        /// <param name="securityValues">the security values the user may see; null for all</param>
         public static List<QueryCloud> Search(string col, string searchType, string type, string scope, string text,
-            int pageSize, int pageIndex, string sort, out int recordCount, out long duration, out string sql, string[] userIds)
+            int pageSize, int pageIndex, string sort, out int recordCount, out long duration, out string sql, string[] securityValues)
         {
             Stopwatch watch = Stopwatch.StartNew();
             bool file = type == "File";
             string where = "Type = '" + (file ? "File" : "Document") + "' and DocTypeId in (" + InList(scope.Split(',')) + ")";
-            if (userIds != null)
+            if (securityValues != null)
             {
-                where += " and SecurityValue in (" + InList(userIds) + ")";
+                where += " and SecurityValue in (" + InList(securityValues) + ")";
             }
             string[] columns = (string.IsNullOrEmpty(col) ? DefaultColumns : col).Split(',');
             string[] words = searchType == "AllWords" ? text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries) : new[] { text };
