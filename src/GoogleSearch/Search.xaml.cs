@@ -55,7 +55,7 @@ namespace GoogleSearch.Views
     private const string GOOGLE_SEARCH_URL = "http://ajax.googleapis.com/ajax/services/search/web?" +
     "v={0}&q={1}&rsz={2}&start={3}";	
 
-    private const string GOOGLE_SERACH_API_VERSION = "1.0";
+    private const string GOOGLE_SEARCH_API_VERSION = "1.0";
 
     private string resultSize = "large";
 
@@ -83,7 +83,7 @@ namespace GoogleSearch.Views
 
         WebClient client = new WebClient();
         client.OpenReadCompleted += new OpenReadCompletedEventHandler(client_OpenReadCompleted);
-        String search = String.Format(GOOGLE_SEARCH_URL, GOOGLE_SERACH_API_VERSION,
+        String search = String.Format(GOOGLE_SEARCH_URL, GOOGLE_SEARCH_API_VERSION,
           HttpUtility.UrlEncode(this.SearchTextBox.Text), 
           resultSize, 
           startIndex);

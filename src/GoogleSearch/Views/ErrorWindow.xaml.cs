@@ -6,7 +6,7 @@ namespace GoogleSearch
 {
   public partial class ErrorWindow : ChildWindow
   {
-    // Excpetion ctor
+    // Exception ctor
     public ErrorWindow(Exception e)
     {
       InitializeComponent();
